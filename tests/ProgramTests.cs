@@ -21,21 +21,34 @@ namespace ProcessExecute.Tests
             return Process.Start(info);
         }
 
-        // Starts ProcessExecute.exe under Mono, waits until a window captioned like box shows,
-        // then presses Return until the program exits. Returns its exit code and standard output.
+        static bool WaitForWindow(string name)
+        {
+            using Process search = Start("xdotool", "search", "--sync", "--name", name);
+            if (search.WaitForExit(20000))
+                return true;
+            search.Kill();
+            return false;
+        }
+
+        // Starts ProcessExecute.exe under Mono. Where box is given, waits until a window captioned
+        // like it shows, then presses Return until the program exits. Returns its exit code and
+        // standard output.
         static (int ExitCode, string Output) Run(string dir, string box, params string[] args)
         {
             using Process program = Start("mono", [Path.Combine(dir, "ProcessExecute.exe"), .. args]);
-            using Process search = Start("xdotool", "search", "--sync", "--name", box);
-            bool shown = search.WaitForExit(20000);
-            if (!shown)
-                search.Kill();
-            for (int i = 0; i < 60 && !program.WaitForExit(500); i++)
-                Start("xdotool", "key", "Return").WaitForExit();
-            if (!program.HasExited)
-                program.Kill();
-            Assert.True(shown, "no box captioned " + box);
-            return (program.ExitCode, program.StandardOutput.ReadToEnd());
+            try
+            {
+                Assert.True(box == null || WaitForWindow(box), "no box captioned " + box);
+                for (int i = 0; box != null && i < 60 && !program.WaitForExit(500); i++)
+                    Start("xdotool", "key", "Return").WaitForExit();
+                Assert.True(program.WaitForExit(30000), "the program did not exit");
+                return (program.ExitCode, program.StandardOutput.ReadToEnd());
+            }
+            finally
+            {
+                if (!program.HasExited)
+                    program.Kill();
+            }
         }
 
         static string TempDir()
@@ -52,6 +65,43 @@ namespace ProcessExecute.Tests
             File.WriteAllText(script, "#!/bin/sh\necho \"$@\" > \"$0.out\"\n");
             Start("chmod", "+x", script).WaitForExit();
             return script;
+        }
+
+        // A copy of /bin/sleep, so that a process of that name runs.
+        static Process Sleeper(string dir, string name)
+        {
+            string file = Path.Combine(dir, name);
+            File.Copy("/bin/sleep", file);
+            return Start(file, "60");
+        }
+
+        [Fact]
+        public void RestartClosesTheWindowEndsBothProcessesAndStartsTheExe()
+        {
+            string script = Script();
+            string dir = Path.GetDirectoryName(script);
+            using Process oldApp = Sleeper(dir, "OldApp"), vshost = Sleeper(dir, "OldApp.vshost");
+            using Process window = Start("env", "LANG=C.UTF-8", "xmessage", "-title", "결재호출", "wait");
+            Assert.True(WaitForWindow("결재호출"));
+
+            Assert.Equal(0, Run(OutputDir, null, script, "a b", "OldApp.vshost").ExitCode);
+
+            Assert.True(oldApp.WaitForExit(5000));
+            Assert.True(vshost.WaitForExit(5000));
+            Assert.True(window.WaitForExit(5000));
+            Assert.Equal("a b\n", File.ReadAllText(script + ".out"));
+        }
+
+        [Fact]
+        public void EmptyArgumentsOnlyEndTheProcesses()
+        {
+            string script = Script();
+            using Process oldApp = Sleeper(Path.GetDirectoryName(script), "OldApp");
+
+            Assert.Equal(0, Run(OutputDir, null, script, "", "OldApp").ExitCode);
+
+            Assert.True(oldApp.WaitForExit(5000));
+            Assert.False(File.Exists(script + ".out"));
         }
 
         [Theory]
