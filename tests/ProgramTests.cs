@@ -9,8 +9,8 @@ namespace ProcessExecute.Tests
     public class ProgramTests
     {
         static readonly string BaseDir = AppContext.BaseDirectory;
-        static readonly string OutputDir = Path.GetFullPath(Path.Combine(BaseDir, "..", "..", "..", "..",
-            "src", "bin", new DirectoryInfo(BaseDir).Parent.Name, "net48"));
+        static readonly string Root = Path.GetFullPath(Path.Combine(BaseDir, "..", "..", "..", ".."));
+        static readonly string OutputDir = Path.Combine(Root, "src", "bin", new DirectoryInfo(BaseDir).Parent.Name, "net48");
 
         static Process Start(string file, params string[] args)
         {
@@ -18,6 +18,7 @@ namespace ProcessExecute.Tests
             foreach (string arg in args)
                 info.ArgumentList.Add(arg);
             info.Environment["MONO_IOMAP"] = "all";
+            info.Environment["PATH"] = Path.Combine(Root, "stubs") + ":" + info.Environment["PATH"];
             return Process.Start(info);
         }
 
@@ -102,6 +103,17 @@ namespace ProcessExecute.Tests
 
             Assert.True(oldApp.WaitForExit(5000));
             Assert.False(File.Exists(script + ".out"));
+        }
+
+        [Fact]
+        public void TestModeEndsLawXmlShowsTheSettingsAndOpensTheFixedAddress()
+        {
+            using Process lawXml = Sleeper(TempDir(), "LawXml");
+
+            var result = Run(OutputDir, "^0$", "test1360");
+
+            Assert.True(lawXml.WaitForExit(5000));
+            Assert.Contains("www.naver.com", result.Output);
         }
 
         [Theory]
