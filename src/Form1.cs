@@ -56,7 +56,6 @@ namespace ProcessExecute
             {
                 _killProductName = args[2];
             }
-            string _msg = string.Format("_exe:{0} _param:{1} _killProductName:{2}", _exe, _param, _killProductName);
 
         }
 
